@@ -99,12 +99,12 @@ namespace KatarinaSkin
                 var modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
                 //get the transform of the model
-                var modelTransform = modelLocator.modelTransform.gameObject;
+                var model = modelLocator.modelTransform.gameObject;
 
                 //get the model's CharacterModel and it's player skin controller
-                var skinController = modelTransform.GetComponent<ModelSkinController>();
+                var skinController = model.GetComponent<ModelSkinController>();
 
-                var renderers = modelTransform.GetComponentsInChildren<Renderer>(true);
+                var renderers = model.GetComponentsInChildren<Renderer>(true);
 
                 var skin = ScriptableObject.CreateInstance<SkinDef>();
 
@@ -117,7 +117,7 @@ namespace KatarinaSkin
                 skin.nameToken = "VALDEVEL_SKIN_KATARINAMERCENARYSKIN_NAME";
 
                 //Pass the Character gameObject into this variable
-                skin.rootObject = modelTransform;
+                skin.rootObject = model;
 
                 TryCatchThrow("Base Skins", delegate ()
                 {

@@ -1,5 +1,4 @@
 using BepInEx;
-using RoR2.Skills;
 using UnityEngine;
 using UnityEngine.Rendering;
 using RoR2;

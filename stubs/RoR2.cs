@@ -109,9 +109,3 @@ namespace RoR2
         public string GetLocalizedStringByToken(string token) => strings.GetValueOrDefault(token, token);
     }
 }
-
-namespace RoR2.Skills
-{
-    // Only for the plug-in's import of this namespace.
-    internal class SkillDef { }
-}
